@@ -1,6 +1,6 @@
 using Logger;
 using SB_Setting_Tool.Models;
-using SB_Setting_Tool.Models.EQ;
+using static SB_Setting_Tool.Models.EQ;
 using SB_Setting_Tool.Views;
 using System;
 using System.Collections.ObjectModel;

@@ -162,6 +162,14 @@ namespace Logger
         /// </summary>
         private static string LogDirectoryPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + @"\SygnHouse\B+COM U\";
 
+        /// <summary>
+        /// The folder of the log files (and of the errorlog copies).
+        /// </summary>
+        public static string GetLogDirectoryPath()
+        {
+            return LogDirectoryPath;
+        }
+
         private static System.Threading.SemaphoreSlim sem_push = new System.Threading.SemaphoreSlim(1, 1);
         private static System.Threading.SemaphoreSlim sem_write = new System.Threading.SemaphoreSlim(1, 1);
 

@@ -19,4 +19,15 @@ namespace SB_Setting_Tool.Definitions
             this.Map(x => x.LastModifiedDate, true).Index(1);
         }
     }
+
+    /// <summary>
+    /// One row of FileModifiedDate.csv: a downloaded file and the server's last-modified date of it.
+    /// </summary>
+    [System.Serializable]
+    public class FileModifiedDate
+    {
+        public string FileName { get; set; }
+
+        public string LastModifiedDate { get; set; }
+    }
 }

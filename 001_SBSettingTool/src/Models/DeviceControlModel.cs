@@ -579,7 +579,7 @@ namespace SB_Setting_Tool.Models
             internal virtual bool GetDefaultBLinkSearchSE() { return true; }
             internal virtual bool GetDefaultMicOffGuidance() { return true; }
             internal virtual ushort GetDefaultIcMicGainStage() { return 0; }
-            internal virtual EqualizerMode GetDefaultEqualizerMode() { return EqualizerMode.EQ_Off; }
+            internal virtual EqualizerMode GetDefaultEqualizerMode() { return EQ.EQ_Off; }
             internal virtual ushort GetDefaultHfMicGainStage() { return 0; }
             internal virtual bool GetDefaultUniversalAgRestliction() { return false; }
             internal virtual ReadOnlyCollection<EqualizerMode> GetEqualizerModes(short versionMajor, short versionMinor) { return EqualizerModes_Exp01; }
@@ -590,9 +590,9 @@ namespace SB_Setting_Tool.Models
             /// </summary>
             protected static readonly ReadOnlyCollection<ushort> VolBeepStages = Array.AsReadOnly(new ushort[] { 7, 9, 11 });
             protected static readonly ReadOnlyCollection<EqualizerMode> EqualizerModes_No = Array.AsReadOnly(new EqualizerMode[] { });
-            protected static readonly ReadOnlyCollection<EqualizerMode> EqualizerModes_Min = Array.AsReadOnly(new EqualizerMode[] { EqualizerMode.EQ_Off, EqualizerMode.EQ_Balance, EqualizerMode.EQ_Bass });
-            protected static readonly ReadOnlyCollection<EqualizerMode> EqualizerModes_SmallSpeaker = Array.AsReadOnly(new EqualizerMode[] { EqualizerMode.EQ_Off, EqualizerMode.EQ_Balance, EqualizerMode.EQ_Bass, EqualizerMode.EQ_SmallSpeaker });
-            protected static readonly ReadOnlyCollection<EqualizerMode> EqualizerModes_Exp01 = Array.AsReadOnly(new EqualizerMode[] { EqualizerMode.EQ_Off, EqualizerMode.EQ_Balance, EqualizerMode.EQ_Bass, EqualizerMode.EQ_SmallSpeaker, EqualizerMode.EQ_EXP01 });
+            protected static readonly ReadOnlyCollection<EqualizerMode> EqualizerModes_Min = Array.AsReadOnly(new EqualizerMode[] { EQ.EQ_Off, EQ.EQ_Balance, EQ.EQ_Bass });
+            protected static readonly ReadOnlyCollection<EqualizerMode> EqualizerModes_SmallSpeaker = Array.AsReadOnly(new EqualizerMode[] { EQ.EQ_Off, EQ.EQ_Balance, EQ.EQ_Bass, EQ.EQ_SmallSpeaker });
+            protected static readonly ReadOnlyCollection<EqualizerMode> EqualizerModes_Exp01 = Array.AsReadOnly(new EqualizerMode[] { EQ.EQ_Off, EQ.EQ_Balance, EQ.EQ_Bass, EQ.EQ_SmallSpeaker, EQ.EQ_EXP01 });
             /// <summary>
             /// Holds version 1.0 as {major, minor}. It is the default enable version for features
             /// present from the first version.

@@ -175,7 +175,7 @@ namespace SB_Setting_Tool.ViewModels
                 case "ConnectedModel":
                     // A disconnect (model Undefined) while choosing resets to Standby, detaches
                     // and closes. Other model changes are ignored.
-                    if (this.deviceControlModel.updatingPhase == DeviceControlModel.UpdatingPhase.ChooseVersion && this.deviceControlModel.connectedModel == DeviceControlModel.Model.Undefined)
+                    if (this.deviceControlModel.updatingPhase == DeviceControlModel.UpdatingPhase.ChooseVersion && this.deviceControlModel.connectedModel == DeviceControlModel.ConnectedModel.NotConnected)
                     {
                         this.deviceControlModel.updatingPhase = DeviceControlModel.UpdatingPhase.Standby;
                         deviceControlModel.PropertyChanged -= NotifyHandler;

@@ -227,7 +227,7 @@ namespace SB_Setting_Tool.ViewModels
                     // DfuTransition or DriverCheck it is ignored here, and only the
                     // DfuDisconnectError notification ends the window.
                     if ((deviceControlModel.updatingPhase == DeviceControlModel.UpdatingPhase.ConfirmUpdate || deviceControlModel.updatingPhase == DeviceControlModel.UpdatingPhase.Standby)
-                        && this.deviceControlModel.connectedModel == DeviceControlModel.Model.Undefined)
+                        && this.deviceControlModel.connectedModel == DeviceControlModel.ConnectedModel.NotConnected)
                     {
                         deviceControlModel.updatingPhase = DeviceControlModel.UpdatingPhase.Standby;
                         deviceControlModel.PropertyChanged -= NotifyHandler;

@@ -98,10 +98,10 @@ namespace SB_Setting_Tool.ViewModels
                     // Any language other than Japanese maps to the English suffix.
                     switch (deviceControlModel.ToolLanguage)
                     {
-                        case Models.DeviceControlModel.Language.Japanese:
+                        case (int)Models.DeviceControlModel.Language.Japanese:
                             lng = "_ja";
                             break;
-                        case Models.DeviceControlModel.Language.English:
+                        case (int)Models.DeviceControlModel.Language.English:
                             lng = "_en";
                             break;
                         default:

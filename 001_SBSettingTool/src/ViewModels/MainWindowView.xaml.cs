@@ -391,13 +391,13 @@ namespace SB_Setting_Tool.ViewModels
                     // ボタンフラグの透過　対応言語のみ透過をオフにする
                     switch (deviceControlModel.ToolLanguage)
                     {
-                        case ToolLanguageCode.JP:
+                        case (int)Language.Japanese:
                             mainWindowView.dictionary.Source = new Uri("Resources/Lng_ja_WindowResource.xaml", UriKind.Relative);
                             mainWindowView.ButtonJP.Opacity = 1;
                             mainWindowView.ButtonEN.Opacity = 0.5;
                             break;
 
-                        case ToolLanguageCode.EN_US:
+                        case (int)Language.English:
                             mainWindowView.dictionary.Source = new Uri("Resources/Lng_en_WindowResource.xaml", UriKind.Relative);
                             mainWindowView.ButtonJP.Opacity = 0.5;
                             mainWindowView.ButtonEN.Opacity = 1;
@@ -454,12 +454,12 @@ namespace SB_Setting_Tool.ViewModels
             // as English.
             switch (deviceControlModel.ToolLanguage)
             {
-                case ToolLanguageCode.JP:
+                case (int)Language.Japanese:
                     mainWindowView.ButtonJP.Opacity = 1;
                     mainWindowView.ButtonEN.Opacity = 0.5;
                     break;
 
-                case ToolLanguageCode.EN_US:
+                case (int)Language.English:
                     mainWindowView.ButtonJP.Opacity = 0.5;
                     mainWindowView.ButtonEN.Opacity = 1;
                     break;

@@ -150,11 +150,11 @@ namespace SB_Setting_Tool.ViewModels
             // InstallVersion needs at least one character.
             switch(deviceControlModel.ToolLanguage)
             {
-                case Models.DeviceControlModel.Language.Japanese:
+                case (int)Models.DeviceControlModel.Language.Japanese:
                     installingText = "V" + deviceControlModel.InstallVersion.Substring(1) + "をインストール中…";
                     progressText = "準備中です";
                     break;
-                case Models.DeviceControlModel.Language.English:
+                case (int)Models.DeviceControlModel.Language.English:
                     installingText = "V" + deviceControlModel.InstallVersion.Substring(1) + "is being installed.";
                     progressText = "Now preparing";
                     break;
@@ -187,10 +187,10 @@ namespace SB_Setting_Tool.ViewModels
             completeButtonVisibility = Visibility.Visible;
             switch (deviceControlModel.ToolLanguage)
             {
-                case Models.DeviceControlModel.Language.Japanese:
+                case (int)Models.DeviceControlModel.Language.Japanese:
                     installingText = "V" + deviceControlModel.InstallVersion.Substring(1) + "へのアップデートが完了しました";
                     break;
-                case Models.DeviceControlModel.Language.English:
+                case (int)Models.DeviceControlModel.Language.English:
                     installingText = "V" + deviceControlModel.InstallVersion.Substring(1) + "has been installed.";
                     break;
                 default:
@@ -382,7 +382,7 @@ namespace SB_Setting_Tool.ViewModels
                 case "dfuRetryCount":
                     if (deviceControlModel.dfuRetryCount != 0)
                     {
-                        if (deviceControlModel.ToolLanguage == Models.DeviceControlModel.Language.Japanese)
+                        if (deviceControlModel.ToolLanguage == (int)Models.DeviceControlModel.Language.Japanese)
                         {
                             this.progressText = "エラーが発生しました。リトライします。(" + deviceControlModel.dfuRetryCount + "/" + 2 + ")";
                         }

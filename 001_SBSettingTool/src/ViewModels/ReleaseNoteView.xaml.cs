@@ -88,10 +88,10 @@ namespace SB_Setting_Tool.ViewModels
                 case nameof(DeviceControlModel.ToolLanguage):
                     switch (deviceControlModel.ToolLanguage)
                     {
-                        case DeviceControlModel.ToolLanguageCode.JP:
+                        case (int)DeviceControlModel.Language.Japanese:
                             lng = "_ja";
                             break;
-                        case DeviceControlModel.ToolLanguageCode.EN_US:
+                        case (int)DeviceControlModel.Language.English:
                             lng = "_en";
                             break;
                         default:

@@ -22,7 +22,7 @@ namespace SB_Setting_Tool.ViewModels
         private ContentControl tabControl1;
         private ContentControl tabControl2;
 
-        [Microsoft.Practices.Unity.Dependency]
+        [Unity.Dependency]
         public IRegionManager regionManager { get; set; }
 
         /// <summary>

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Automation.Peers;
 using SB_Setting_Tool.Models;
 using SB_Setting_Tool.ViewModels;
-using SB_Setting_Tool.Views.SettingView;
 using Microsoft.Web.WebView2.Core;
 using Logger;
 

@@ -79,6 +79,8 @@ namespace SB_Setting_Tool.Views
             {
                 browser.CoreWebView2.Settings.IsStatusBarEnabled = false;
                 browser.CoreWebView2.Settings.IsZoomControlEnabled = false;
+                // Page links call chrome.webview.hostObjects.jsToCs.jump(url).
+                browser.CoreWebView2.AddHostObjectToScript("jsToCs", new JsToCs());
             }
         }
 

@@ -4,7 +4,8 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Logger;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 using SB_Setting_Tool.Models;
 using SB_Setting_Tool.ViewModels;
 
