@@ -22,11 +22,12 @@ namespace SB_Setting_Tool.Tests
         /// <summary>
         /// Presents one unit of the model to the stand-in, from a fresh copy of its sample data.
         /// </summary>
-        public static void Plug(string model, string fail = "")
+        public static void Plug(string model, string fail = "", string extraLines = "")
         {
             string data = Path.Combine(Path.GetTempPath(), "sbtest", model + "_" + Guid.NewGuid().ToString("N") + ".txt");
             Directory.CreateDirectory(Path.GetDirectoryName(data));
-            File.Copy(Path.Combine(RepoRoot(), "stubs", "HidDfu", "data", model + ".txt"), data);
+            // Lines added after the sample's replace the sample's keys.
+            File.WriteAllText(data, File.ReadAllText(Path.Combine(RepoRoot(), "stubs", "HidDfu", "data", model + ".txt")) + "\n" + extraLines);
             Environment.SetEnvironmentVariable("HIDDFU_DATA", data);
             Environment.SetEnvironmentVariable("HIDDFU_MODEL", model);
             Environment.SetEnvironmentVariable("HIDDFU_FAIL", fail);

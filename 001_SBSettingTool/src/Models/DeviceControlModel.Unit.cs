@@ -162,7 +162,10 @@ namespace SB_Setting_Tool.Models
                     try
                     {
                         await HidSearchModel.GetConnectedHidDevice();
-                        JudgeSearchResult();
+                        if (JudgeSearchResult())
+                        {
+                            await DownloadModelDataAsync();
+                        }
                     }
                     catch (Exception e)
                     {
@@ -205,9 +208,9 @@ namespace SB_Setting_Tool.Models
         /// <summary>
         /// Decides from the latest search result: no unit gives NotConnected, more than one the
         /// multiple-connection error (once, until a round finds at most one), exactly one is read and shown.
-        /// During ConfirmUpdate only the loss of the unit is taken.
+        /// During ConfirmUpdate only the loss of the unit is taken. True when a unit was newly connected.
         /// </summary>
-        internal void JudgeSearchResult()
+        internal bool JudgeSearchResult()
         {
             int index = HidSearchModel.IsEven ? 0 : 1;
             int[] units = CountUnits();
@@ -224,7 +227,7 @@ namespace SB_Setting_Tool.Models
                 {
                     SetConnected(ConnectedModel.NotConnected);
                 }
-                return;
+                return false;
             }
             multiConnectionRaised = false;
             ConnectedModel model = (ConnectedModel)Array.IndexOf(units, 1);
@@ -233,7 +236,7 @@ namespace SB_Setting_Tool.Models
                 && HidSearchModel.Id_Hid_A[index] == ConnectedDeviceInstance_HID_A && HidSearchModel.Id_Hid_B[index] == ConnectedDeviceInstance_HID_B
                 && HidSearchModel.Id_Dfu_A[index] == ConnectedDeviceInstance_DFU_A && HidSearchModel.Id_Dfu_B[index] == ConnectedDeviceInstance_DFU_B)
             {
-                return;
+                return false;
             }
             ConnectedDeviceInstance_HID_A = HidSearchModel.Id_Hid_A[index];
             ConnectedDeviceInstance_HID_B = HidSearchModel.Id_Hid_B[index];
@@ -241,6 +244,7 @@ namespace SB_Setting_Tool.Models
             ConnectedDeviceInstance_DFU_B = HidSearchModel.Id_Dfu_B[index];
             foundOnlyInDfu = onlyDfu;
             SetConnected(model);
+            return true;
         }
 
         /// <summary>
@@ -262,10 +266,6 @@ namespace SB_Setting_Tool.Models
             }
             Logger.LoggerClass.LoggerPush("Connected model: " + connectedModel.ToString() + " " + DeviceVersionA + "/" + DeviceVersionB, false, false);
             NotifyPropertyChanged("ConnectedModel");
-            if (model != ConnectedModel.NotConnected)
-            {
-                _ = DownloadModelDataAsync();
-            }
         }
 
         private void ClearUnitValues()
