@@ -11,12 +11,14 @@ namespace SB_Setting_Tool.Tests
     /// </summary>
     static class TestUnit
     {
-        public static string Root([System.Runtime.CompilerServices.CallerMemberName] string name = "")
+        /// <summary>
+        /// A fresh LocalRoot, written with backslashes as the program's own (Mono maps them); returned with slashes.
+        /// </summary>
+        public static string Root()
         {
-            string root = Path.Combine(Path.GetTempPath(), "sbtest", name + "_" + Guid.NewGuid().ToString("N")) + "/";
-            Directory.CreateDirectory(root);
+            string root = Path.GetTempPath().TrimEnd('/') + @"\sbtest\" + Guid.NewGuid().ToString("N") + @"\";
             DeviceControlModel.LocalRoot = root;
-            return root;
+            return root.Replace('\\', '/');
         }
 
         /// <summary>

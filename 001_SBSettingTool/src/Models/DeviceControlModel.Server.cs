@@ -193,7 +193,7 @@ namespace SB_Setting_Tool.Models
                 return;
             }
             string model = GetModelName();
-            Server.DirectoryList versions = await Server.GetDirectoryList("dfu/" + model + "/", Server.MatchPattern.Version, Server.SearchTarget.Directory);
+            Server.DirectoryList versions = await Server.GetDirectoryList(@"dfu\" + model, Server.MatchPattern.Version, Server.SearchTarget.Directory);
             foreach (string version in versions.list)
             {
                 foreach (string lang in new string[] { "ja", "en" })
