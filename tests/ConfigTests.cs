@@ -35,10 +35,7 @@ namespace SB_Setting_Tool.Tests
         [Fact]
         public void AWriteTheUnitRefusesGivesFalse()
         {
-            TestUnit.Plug("SB6X", "write");
-            TestUnit.Search("SB6X");
-            var dcm = new DeviceControlModel();
-            dcm.JudgeSearchResult();
+            var dcm = TestUnit.Connected("SB6X", fail: "write");
             dcm.RedialSetting = true;
 
             dcm.WriteConfig();
@@ -84,9 +81,7 @@ namespace SB_Setting_Tool.Tests
             dcm.updatingPhase = DeviceControlModel.UpdatingPhase.ChooseVersion;
             Assert.False(dcm.GetResetConfigEnabled());
 
-            TestUnit.Plug("SB6X", extraLines: "A 694 5 1\nB 694 5 1");
-            var old = new DeviceControlModel();
-            old.JudgeSearchResult();
+            var old = TestUnit.Connected("SB6X", extraLines: "A 694 5 1\nB 694 5 1");
             old.EqualizerModeSetting = 4;
             Assert.False(old.GetSetConfigEnabled());
         }

@@ -70,9 +70,9 @@ namespace SB_Setting_Tool.Tests
         /// <summary>
         /// A model with the unit plugged in and found, and the names it raised.
         /// </summary>
-        public static DeviceControlModel Connected(string model, List<string> raised = null)
+        public static DeviceControlModel Connected(string model, List<string> raised = null, string fail = "", string extraLines = "")
         {
-            Plug(model);
+            Plug(model, fail, extraLines);
             Search(model);
             var dcm = new DeviceControlModel();
             if (raised != null)

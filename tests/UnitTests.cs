@@ -90,10 +90,7 @@ namespace SB_Setting_Tool.Tests
         [Fact]
         public void AUnitOnlyInDfuModeOrWithChipsOfDifferentVersionsNeedsReinstallation()
         {
-            TestUnit.Plug("SB6X", extraLines: "B 694 5 3");
-            TestUnit.Search("SB6X");
-            var dcm = new DeviceControlModel();
-            dcm.JudgeSearchResult();
+            var dcm = TestUnit.Connected("SB6X", extraLines: "B 694 5 3");
             Assert.True(dcm.NeedReinstallation());
 
             HidSearchModel.HidConnectCountInit(0);
@@ -107,10 +104,7 @@ namespace SB_Setting_Tool.Tests
         [Fact]
         public void AVersionBelowAFeaturesEnableVersionDisablesIt()
         {
-            TestUnit.Plug("SB6X", extraLines: "A 694 5 1\nB 694 5 1");
-            TestUnit.Search("SB6X");
-            var dcm = new DeviceControlModel();
-            dcm.JudgeSearchResult();
+            var dcm = TestUnit.Connected("SB6X", extraLines: "A 694 5 1\nB 694 5 1");
 
             Assert.Equal(new short[] { 5, 2 }, dcm.GetEqualizerEnableVersion());
             Assert.False(dcm.IsEqualizerEnabled());

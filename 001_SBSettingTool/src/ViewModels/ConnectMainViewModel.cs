@@ -1,5 +1,6 @@
 using SB_Setting_Tool.Models;
 using SB_Setting_Tool.Views;
+using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
@@ -82,6 +83,19 @@ namespace SB_Setting_Tool.ViewModels
             updateNewestEnability = updateEnability && deviceControlModel.DeviceVersionNew.Length > 0;
         }
 
+        /// <summary>
+        /// Opens the window once the window that raised the change has closed, so the dialogs follow each other.
+        /// </summary>
+        private void showLater(Func<Window> window)
+        {
+            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                Window shown = window();
+                shown.Owner = Application.Current.MainWindow;
+                shown.ShowDialog();
+            }));
+        }
+
         private void NotifyHandler(object sender, PropertyChangedEventArgs e)
         {
             switch (e.PropertyName)
@@ -97,11 +111,11 @@ namespace SB_Setting_Tool.ViewModels
                     setUpdateEnability();
                     if (deviceControlModel.updatingPhase == DeviceControlModel.UpdatingPhase.Error)
                     {
-                        new SendLogConfirmationWindowView(deviceControlModel) { Owner = Application.Current.MainWindow }.ShowDialog();
+                        showLater(() => new SendLogConfirmationWindowView(deviceControlModel));
                     }
                     break;
                 case "FinishedSendingErrorLog":
-                    new SendLogResultWindowView(deviceControlModel, deviceControlModel.Result_UploadErrorLog) { Owner = Application.Current.MainWindow }.ShowDialog();
+                    showLater(() => new SendLogResultWindowView(deviceControlModel, deviceControlModel.Result_UploadErrorLog));
                     break;
             }
         }
