@@ -67,9 +67,17 @@ namespace SB_Setting_Tool.Tests
         public async Task AMissingPackageRaisesUpdatePreparationError()
         {
             var dcm = Prepared("V9.9");
+            // What the call raises on this thread before it returns: the confirmation window is not shown yet then.
+            var early = new List<string>();
+            int caller = System.Environment.CurrentManagedThreadId;
+            bool returned = false;
+            dcm.PropertyChanged += (s, e) => { if (!returned && System.Environment.CurrentManagedThreadId == caller) early.Add(e.PropertyName); };
 
-            await dcm.PrepareDfuUpdating(false);
+            Task preparing = dcm.PrepareDfuUpdating(false);
+            returned = true;
+            await preparing;
 
+            Assert.Empty(early);
             Assert.Contains("UpdatePreparationError", raised);
             Assert.Equal(DeviceControlModel.UpdatingPhase.Standby, dcm.updatingPhase);
             Assert.True(InHid(true));

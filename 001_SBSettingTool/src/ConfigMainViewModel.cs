@@ -1261,7 +1261,9 @@ namespace SB_Setting_Tool
         private void SetEqualizerModes()
         {
             // A fresh list is built on every version check. The selection is reset after it,
-            // because the old index may not fit the new list.
+            // because the old index may not fit the new list. Replacing the list clears the
+            // ComboBox selection, which writes the default into the model, so the value is kept first.
+            ushort equalizerMode = deviceControlModel.EqualizerModeSetting;
             equalizerModes = new ObservableCollection<string>();
             if (!deviceControlModel.IsEqualizerEnabled()) 
             {
@@ -1280,7 +1282,7 @@ namespace SB_Setting_Tool
                 return; 
             }
             // This runs only after the list is filled, so the index points into the current names.
-            equalizerModeIndexSetting = EQValToIndex(deviceControlModel.EqualizerModeSetting);
+            equalizerModeIndexSetting = EQValToIndex(equalizerMode);
         }
         /// <summary>
         /// This follows the pattern of the other tooltip setters, and also hides the whole handheld

@@ -100,9 +100,11 @@ namespace SB_Setting_Tool.Models
         /// Extracts the package of InstallVersion and InstallLanguage, switches each chip into DFU and confirms it
         /// there (DriverCheck while a chip does not show up), then ends in ConfirmUpdate. A missing or broken
         /// package raises "UpdatePreparationError", a unit lost meanwhile "DfuDisconnectError"; both end in Standby.
+        /// Nothing is raised before the caller gets the task back, so the results reach a window shown meanwhile.
         /// </summary>
         public async Task PrepareDfuUpdating(bool retry)
         {
+            await Task.Yield();
             Logger.LoggerClass.LoggerPush("Prepare DFU " + InstallVersion + " " + InstallLanguage + (retry ? " (retry)" : ""), false, false);
             updatingPhase = UpdatingPhase.DfuTransition;
             string package = GetModelName() + "_" + InstallVersion + "_" + InstallLanguage;

@@ -198,6 +198,7 @@ namespace SB_Setting_Tool.ViewModels
             else if (deviceControlModel.updatingPhase == DeviceControlModel.UpdatingPhase.Standby)
             {
                 // Reaching Standby, such as after QuitDfu, closes the window.
+                deviceControlModel.PropertyChanged -= NotifyHandler;
                 confirmationWindowView.Close();
             }
         }

@@ -69,7 +69,8 @@ namespace SB_Setting_Tool.ViewModels
         }
 
         /// <summary>
-        /// Enabled for a usable unit in Standby with no download; while a search runs the value is kept.
+        /// Enabled for a usable unit in Standby with no download and a release package to list; while a search
+        /// runs the value is kept.
         /// </summary>
         private void setUpdateEnability()
         {
@@ -79,8 +80,9 @@ namespace SB_Setting_Tool.ViewModels
             }
             updateEnability = deviceControlModel.connectedModel != DeviceControlModel.ConnectedModel.NotConnected
                 && deviceControlModel.updatingPhase == DeviceControlModel.UpdatingPhase.Standby
-                && !deviceControlModel.IsUpgrading && !deviceControlModel.OnDownloading;
-            updateNewestEnability = updateEnability && deviceControlModel.DeviceVersionNew.Length > 0;
+                && !deviceControlModel.IsUpgrading && !deviceControlModel.OnDownloading
+                && deviceControlModel.DeviceVersionNew.Length > 0;
+            updateNewestEnability = updateEnability;
         }
 
         /// <summary>
@@ -113,6 +115,13 @@ namespace SB_Setting_Tool.ViewModels
                     {
                         showLater(() => new SendLogConfirmationWindowView(deviceControlModel));
                     }
+                    break;
+                case "ToolLanguage":
+                    // The same swap as the tab's dictionary in TabControlViewModel.
+                    connectMainView.Resources.MergedDictionaries.Clear();
+                    connectMainView.dictionary.Source = new Uri(deviceControlModel.ToolLanguage == (int)DeviceControlModel.Language.Japanese
+                        ? "Resources/Lng_ja_ConnectMainResource.xaml" : "Resources/Lng_en_ConnectMainResource.xaml", UriKind.Relative);
+                    connectMainView.Resources.MergedDictionaries.Add(connectMainView.dictionary);
                     break;
                 case "FinishedSendingErrorLog":
                     showLater(() => new SendLogResultWindowView(deviceControlModel, deviceControlModel.Result_UploadErrorLog));
