@@ -28,12 +28,6 @@ namespace SB_Setting_Tool.ViewModels
             get { return _updateEnability; }
             set { _updateEnability = value; NotifyPropertyChanged("updateEnability"); }
         }
-        private bool _updateNewestEnability;
-        public bool updateNewestEnability
-        {
-            get { return _updateNewestEnability; }
-            set { _updateNewestEnability = value; NotifyPropertyChanged("updateNewestEnability"); }
-        }
 
         public ICommand PushUpdateNewest { get; }
         public ICommand PushChooseVersion { get; }
@@ -82,7 +76,6 @@ namespace SB_Setting_Tool.ViewModels
                 && deviceControlModel.updatingPhase == DeviceControlModel.UpdatingPhase.Standby
                 && !deviceControlModel.IsUpgrading && !deviceControlModel.OnDownloading
                 && deviceControlModel.DeviceVersionNew.Length > 0;
-            updateNewestEnability = updateEnability;
         }
 
         /// <summary>
