@@ -67,6 +67,42 @@ namespace SB_Setting_Tool.Tests
         }
 
         [Fact]
+        public async Task ZipExtractRefusesEntryOutsideDestinationAndRenamesNothing()
+        {
+            Directory.CreateDirectory(P("out"));
+            File.WriteAllText(P("keep.txt"), "outside");
+            using (var zip = ZipFile.Open(P("z.zip"), ZipArchiveMode.Create))
+            using (var w = new StreamWriter(zip.CreateEntry("../keep.txt").Open()))
+                w.Write("new");
+
+            Assert.Equal(ZipExtractError.IOExceptionError, await ZipExtractAsync(W("z.zip"), W("out")));
+            Assert.Equal("outside", File.ReadAllText(P("keep.txt")));
+            Assert.False(File.Exists(P("keep.txt.old")));
+        }
+
+        [Fact]
+        public void ZipCreateMakesMissingTargetFolder()
+        {
+            Directory.CreateDirectory(P("src"));
+            File.WriteAllText(P("src/a.txt"), "A");
+            Assert.Equal(ZipCreateError.ErrorNone, ZipCreateFromDirectory(W("src"), W("new/dir/a.zip")));
+            using (var zip = ZipFile.OpenRead(P("new/dir/a.zip")))
+                Assert.Equal("a.txt", Assert.Single(zip.Entries).FullName);
+        }
+
+        [Fact]
+        public void DeserializeReadsProgramTypesAndRefusesOthers()
+        {
+            Assert.Equal(SerializeError.ErrorNone, Serialize(W("own.bin"), new Definitions.FileModifiedDate { FileName = "f", LastModifiedDate = "d" }));
+            Assert.Equal(DeserializeError.ErrorNone, Deserialize(W("own.bin"), out object own));
+            Assert.Equal("d", Assert.IsType<Definitions.FileModifiedDate>(own).LastModifiedDate);
+
+            Assert.Equal(SerializeError.ErrorNone, Serialize(W("other.bin"), new Version(1, 2)));
+            Assert.Equal(DeserializeError.SerializationExceptionError, Deserialize(W("other.bin"), out object other));
+            Assert.Null(other);
+        }
+
+        [Fact]
         public void FileMoveReplacesExistingTarget()
         {
             File.WriteAllText(P("a.txt"), "A");

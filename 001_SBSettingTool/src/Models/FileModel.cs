@@ -480,6 +480,13 @@ namespace SB_Setting_Tool.Models
                         if (entry.Name.Length > 0)
                         {
                             var destpath = path_dest_folder + "\\" + entry.FullName.Replace("/", "\\");
+                            // An entry whose path climbs out of the destination folder is refused
+                            // before any file is renamed.
+                            if (!Path.GetFullPath(destpath).StartsWith(Path.GetFullPath(path_dest_folder + "\\"), StringComparison.OrdinalIgnoreCase))
+                            {
+                                Logger.LoggerClass.LoggerPush("ZipExtract entry outside destination : " + entry.FullName, false, false);
+                                return ZipExtractError.IOExceptionError;
+                            }
                             if (File.Exists(destpath))
                             {
                                 switch (FileDelete(destpath + ".old"))
@@ -577,7 +584,7 @@ namespace SB_Setting_Tool.Models
 
         public static ZipCreateError ZipCreateFromDirectory(string pathDir, string pathZip)
         {
-            switch (ConfirmDirectory(pathDir))
+            switch (ConfirmDirectory(pathZip))
             {
                 case DirectoryError.IOExceptionError:
                     Logger.LoggerClass.LoggerPush(Caller.GetCallerName(nameof(FileModel.ZipCreateFromDirectory)) + " confirm directory IOException", false, false);
@@ -702,7 +709,9 @@ namespace SB_Setting_Tool.Models
                 return DeserializeError.OtherError;
             }
 
-            var binaryFormatter = new BinaryFormatter();
+            // Only the program's own types are read back; any other type in the file is a
+            // SerializationException.
+            var binaryFormatter = new BinaryFormatter { Binder = new ProgramTypesBinder() };
 
             try
             {
@@ -759,6 +768,15 @@ namespace SB_Setting_Tool.Models
             SecurityExceptionError,
             SerializationExceptionError,
             OtherError
+        }
+        private class ProgramTypesBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var assembly = typeof(FileModel).Assembly;
+                var type = new System.Reflection.AssemblyName(assemblyName).Name == assembly.GetName().Name ? assembly.GetType(typeName) : null;
+                return type ?? throw new SerializationException("type not allowed : " + typeName + ", " + assemblyName);
+            }
         }
     }
 }
