@@ -39,6 +39,30 @@ namespace SB_Setting_Tool.Tests
         }
 
         [Fact]
+        public void LinesPushedFromTwoThreadsWhileWritingAreWrittenOnce()
+        {
+            var lines = Enumerable.Range(0, 1000).Select(i => line + "_" + i).ToArray();
+            long size = 0;
+            for (int r = 0; r < lines.Length; r += 100)
+            {
+                // Two threads push in step, a pair every 2 ms, while the logger writes; a round of 100
+                // stays within the 255-line buffer.
+                var barrier = new Barrier(2);
+                System.Threading.Tasks.Task.WaitAll(Enumerable.Range(0, 2).Select(t => System.Threading.Tasks.Task.Factory.StartNew(() =>
+                {
+                    for (int i = r + t; i < r + 100; i += 2) { barrier.SignalAndWait(); LoggerClass.LoggerPush(lines[i]).Wait(); Thread.Sleep(2); }
+                }, System.Threading.Tasks.TaskCreationOptions.LongRunning)).ToArray());
+                // Waits by file size ("hh:mm:ss.fff " + line + newline each), not by reading: Mono
+                // refuses the logger's append while the test has the file open.
+                size += lines.Skip(r).Take(100).Sum(l => 13 + l.Length + Environment.NewLine.Length);
+                for (int i = 0; i < 50 && !(File.Exists(F("log_a.txt")) && new FileInfo(F("log_a.txt")).Length >= size); i++) Thread.Sleep(100);
+            }
+            Thread.Sleep(300);
+            var written = File.ReadAllLines(F("log_a.txt"));
+            Assert.All(lines, l => Assert.Single(written, w => w.EndsWith(" " + l)));
+        }
+
+        [Fact]
         public void FileOver512KiBRotatesToNextFileAndKeepsPrevious()
         {
             File.WriteAllBytes(F("log_a.txt"), new byte[600000]);

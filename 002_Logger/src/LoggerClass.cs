@@ -34,29 +34,30 @@ namespace Logger
                 return;
             }
 
+            DateTime now = DateTime.Now;
+            Process myProcess = Process.GetCurrentProcess();
+            // Lines are stamped with time since process start, not wall-clock time; for example, 1
+            // hour 2 minutes 3.456 seconds after start gives "01:02:03.456", and 1 day 2 hours
+            // gives "26:00:00.000".
+            TimeSpan span = now - myProcess.StartTime;
+
+            // sem_push lets only one caller at a time check for room, fill a slot and advance
+            // buf_next.
+            await LoggerClass.sem_push.WaitAsync().ConfigureAwait(false);
             // One slot always stays empty so that full and empty differ: when advancing buf_next
             // would reach buf_first the queue holds 255 lines and this message is dropped, not
             // overwritten.
             if(LoggerClass.buf_first == LoggerClass.GetNextIndex(LoggerClass.buf_next))
             {
+                LoggerClass.sem_push.Release();
                 return;
             }
-
-            DateTime now = DateTime.Now;
-            Process myProcess = Process.GetCurrentProcess();
-            // Lines are stamped with time since process start, not wall-clock time; for example, 1
-            // hour 2 minutes 3.456 seconds after start gives "01:02:03.456".
-            TimeSpan span = now - myProcess.StartTime;
-
-            // sem_push lets only one caller at a time fill a slot and advance buf_next; the full
-            // check above runs before this lock is taken.
-            await LoggerClass.sem_push.WaitAsync().ConfigureAwait(false);
-            LoggerClass.Buf[LoggerClass.buf_next].str = span.ToString(@"hh\:mm\:ss\.fff") + " " + log;
+            LoggerClass.Buf[LoggerClass.buf_next].str = ((int)span.TotalHours).ToString("00") + span.ToString(@"\:mm\:ss\.fff") + " " + log;
             LoggerClass.Buf[LoggerClass.buf_next].err = save_error;
             LoggerClass.buf_next = LoggerClass.GetNextIndex(LoggerClass.buf_next);
             LoggerClass.sem_push.Release();
-            // Each push tries to start draining; if a write already holds sem_write, no second
-            // drain loop is started here.
+            // Each push tries to start draining; if a drain loop already holds sem_drain, no second
+            // one is started here.
             InitiateWrite(save_error);
         }
 
@@ -71,9 +72,9 @@ namespace Logger
 
         private static void InitiateWrite(bool save_error)
         {
-            // CurrentCount is 1 only while no write holds sem_write; the drain task is started
-            // without being awaited.
-            if(LoggerClass.sem_write.CurrentCount != 0)
+            // sem_drain is taken here and held by the one drain loop until it ends; the drain task
+            // is started without being awaited.
+            if(LoggerClass.sem_drain.Wait(0))
             {
                 WriteLogAsync(save_error);
             }
@@ -83,10 +84,23 @@ namespace Logger
         {
             // Drains until the read index catches the write index, so lines pushed while this loop
             // runs are written by it too.
-            while(LoggerClass.buf_first != LoggerClass.buf_next)
+            try
             {
-                // The file choice, and any rotation, is worked out again for every line.
-                await WritingAsync(LoggerPop(), GetLogPath());
+                while(LoggerClass.buf_first != LoggerClass.buf_next)
+                {
+                    // The file choice, and any rotation, is worked out again for every line.
+                    await WritingAsync(LoggerPop(), GetLogPath());
+                }
+            }
+            finally
+            {
+                LoggerClass.sem_drain.Release();
+            }
+            // A line pushed after the last check above found sem_drain still held, so it is
+            // drained here.
+            if(LoggerClass.buf_first != LoggerClass.buf_next)
+            {
+                InitiateWrite(save_error);
             }
         }
 
@@ -172,6 +186,7 @@ namespace Logger
 
         private static System.Threading.SemaphoreSlim sem_push = new System.Threading.SemaphoreSlim(1, 1);
         private static System.Threading.SemaphoreSlim sem_write = new System.Threading.SemaphoreSlim(1, 1);
+        private static System.Threading.SemaphoreSlim sem_drain = new System.Threading.SemaphoreSlim(1, 1);
 
         public static LoggerClass.LogBuffer[] Buf = new LoggerClass.LogBuffer[LoggerClass.Buf_Len];
 
@@ -205,15 +220,15 @@ namespace Logger
                     {
                         return filePath;
                     }
+                    flagFile_Log = 0;
                 }
-                // When log_a is deleted here, an empty result is returned and that line is
-                // dropped.
                 if(flagFile_Log_A + flagFile_Log_B + flagFile_Log_C > 2)
                 {
-                    if(DeleteLog(LogDirectoryPath + "log_a.txt") == true)
+                    if(DeleteLog(LogDirectoryPath + "log_a.txt") == false)
                     {
                         return filePath;
                     }
+                    flagFile_Log_A = 0;
                 }
             }
             fileCount = flagFile_Log + flagFile_Log_A + flagFile_Log_B + flagFile_Log_C;
