@@ -744,7 +744,7 @@ namespace SB_Setting_Tool
             deviceControlModel = value;
             // Each assignment goes through its public setter. So besides initializing the field,
             // it writes the value back into the model and refreshes the Set and Reset states.
-            stageBeepSetting = deviceControlModel.VolBeepStage;             //ビープ音の音量の初期化
+            stageBeepSetting = deviceControlModel.VolBeepStageSetting;      //ビープ音の音量の初期化
             goldwingModeSetting = deviceControlModel.GoldwingModeSetting;   //ブロードキャスト有効比率の初期化
             universalAgRestlictionSetting = deviceControlModel.UniversalAgRestlictionSetting;   //ユニバーサルアダプター拘束モードの初期化
             stageSideToneSetting = deviceControlModel.VolSideToneStageSetting;   //サイドトーンの音量の初期化

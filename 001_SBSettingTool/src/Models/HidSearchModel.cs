@@ -161,11 +161,13 @@ namespace SB_Setting_Tool.Models
 
                     // The GUID selects the HID device class. Only the three listed properties are
                     // fetched.
-                    ManagementObjectSearcher res_list = new ManagementObjectSearcher(new SelectQuery("Win32_PnPEntity", "ClassGuid='{745a17a0-74d3-11d0-b6fe-00a0c90f57da}'", property_names));
-                    ManagementObjectCollection hid_devices = res_list.Get();
+                    using ManagementObjectSearcher res_list = new ManagementObjectSearcher(new SelectQuery("Win32_PnPEntity", "ClassGuid='{745a17a0-74d3-11d0-b6fe-00a0c90f57da}'", property_names));
+                    using ManagementObjectCollection hid_devices = res_list.Get();
 
                     foreach (ManagementObject hid_dev in hid_devices)
                     {
+                        // Each device object holds a native WMI object, released when this pass ends.
+                        using ManagementObject dev = hid_dev;
                         object dev_id_object;
                         // Devices with no DeviceID are skipped. Devices with no
                         // ConfigManagerErrorCode are skipped too.

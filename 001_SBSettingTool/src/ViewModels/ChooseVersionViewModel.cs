@@ -80,10 +80,9 @@ namespace SB_Setting_Tool.ViewModels
             PushOK = new RelayCommand(() =>
             {
                 // ログ出力
-                LoggerClass.LoggerPush("Update Version " + chooseVersionView.combo.SelectedValue.ToString() + " Selected", false, false);
-                // The log line reads SelectedValue before this check, so an item must be selected
-                // when OK runs. Outside ChooseVersion the press does nothing more.
-                if (this.deviceControlModel.updatingPhase == DeviceControlModel.UpdatingPhase.ChooseVersion)
+                LoggerClass.LoggerPush("Update Version " + chooseVersionView.combo.SelectedValue?.ToString() + " Selected", false, false);
+                // With nothing selected, or outside ChooseVersion, the press does nothing more.
+                if (this.deviceControlModel.updatingPhase == DeviceControlModel.UpdatingPhase.ChooseVersion && chooseVersionView.combo.SelectedValue != null)
                 {
                     this.deviceControlModel.updatingPhase = DeviceControlModel.UpdatingPhase.DfuTransition;
                     this.deviceControlModel.InstallVersion = chooseVersionView.combo.SelectedValue.ToString();
@@ -190,8 +189,7 @@ namespace SB_Setting_Tool.ViewModels
         }
 
         /// <summary>
-        /// Enabled only in Standby or ChooseVersion while not searching. If searching in those
-        /// phases, the previous value is kept rather than set to false.
+        /// Enabled only in Standby or ChooseVersion while not searching.
         /// </summary>
         private void setChooseVersionEnability()
         {
@@ -199,10 +197,7 @@ namespace SB_Setting_Tool.ViewModels
             {
                 case DeviceControlModel.UpdatingPhase.Standby:
                 case DeviceControlModel.UpdatingPhase.ChooseVersion:
-                    if (!deviceControlModel.IsSearching)
-                    {
-                        chooseVersionEnability = true;
-                    }
+                    chooseVersionEnability = !deviceControlModel.IsSearching;
                     break;
                 default:
                     chooseVersionEnability = false;

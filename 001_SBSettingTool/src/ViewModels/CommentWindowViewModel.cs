@@ -42,6 +42,8 @@ namespace SB_Setting_Tool.ViewModels
             this.commentWindowView = commentWindowView;
 
             deviceControlModel.PropertyChanged += NotifyHandler;
+            // Closing by the Close button or the title bar detaches the handler too.
+            commentWindowView.Closed += (sender, e) => deviceControlModel.PropertyChanged -= NotifyHandler;
 
             //Closeボタンが押されたら情報ウィンドウを閉じる
             PushClose = new RelayCommand(() =>

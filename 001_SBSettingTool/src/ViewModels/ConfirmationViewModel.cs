@@ -166,7 +166,7 @@ namespace SB_Setting_Tool.ViewModels
                             installText = @"V" + deviceControlModel.InstallVersion.Substring(1) + @"をインストールします。よろしいですか?";
                             break;
                         case (int)DeviceControlModel.Language.English:
-                            installText = @"V" + deviceControlModel.InstallVersion.Substring(1) + "will be installed. If correct, press Enter.";
+                            installText = @"V" + deviceControlModel.InstallVersion.Substring(1) + " will be installed. If correct, press Enter.";
                             break;
                     }
                 }
@@ -184,7 +184,7 @@ namespace SB_Setting_Tool.ViewModels
                         installText = @"インストールの準備中です。B+COMとパソコンを接続したままお待ち下さい。";
                         break;
                     case (int)DeviceControlModel.Language.English:
-                        installText = @"V" + deviceControlModel.InstallVersion.Substring(1) + "will be installed. If correct, press Enter.";
+                        installText = @"Preparing for installation. Please wait with the B+COM connected to the PC.";
                         break;
                 }
                 confirmOKEnability = false;

@@ -155,7 +155,7 @@ namespace SB_Setting_Tool.ViewModels
                     progressText = "準備中です";
                     break;
                 case (int)Models.DeviceControlModel.Language.English:
-                    installingText = "V" + deviceControlModel.InstallVersion.Substring(1) + "is being installed.";
+                    installingText = "V" + deviceControlModel.InstallVersion.Substring(1) + " is being installed.";
                     progressText = "Now preparing";
                     break;
                 default:
@@ -191,10 +191,10 @@ namespace SB_Setting_Tool.ViewModels
                     installingText = "V" + deviceControlModel.InstallVersion.Substring(1) + "へのアップデートが完了しました";
                     break;
                 case (int)Models.DeviceControlModel.Language.English:
-                    installingText = "V" + deviceControlModel.InstallVersion.Substring(1) + "has been installed.";
+                    installingText = "V" + deviceControlModel.InstallVersion.Substring(1) + " has been installed.";
                     break;
                 default:
-                    installingText = "V" + deviceControlModel.InstallVersion.Substring(1) + "has been installed.";
+                    installingText = "V" + deviceControlModel.InstallVersion.Substring(1) + " has been installed.";
                     break;
             }
         }
@@ -229,13 +229,13 @@ namespace SB_Setting_Tool.ViewModels
                             {
                                 // End of pass 1 with two chips: the pass-1 write time is scaled by
                                 // DfuSizeAperBRatio to become the pass-2 estimate. For example,
-                                // 60000 ms at 0.5 gives 30000 ms. The shown time is clamped to the
-                                // floor.
+                                // 60000 ms at 0.5 gives 30000 ms. The shown time, in seconds, is
+                                // clamped to the floor.
                                 if (isSB6XR)
                                 {
                                     writeMiliSecond = estimateWriteMiliSecond;
                                     estimateWriteMiliSecond = (long)(estimateWriteMiliSecond * deviceControlModel.DfuSizeAperBRatio);
-                                    int iResRemain = (int)Math.Round((estimateWriteMiliSecond + VerifyMiliSecondA), MidpointRounding.AwayFromZero);
+                                    int iResRemain = (int)Math.Round((estimateWriteMiliSecond + VerifyMiliSecondA) / 1000.0, MidpointRounding.AwayFromZero);
                                     if (iResRemain > preRemain)
                                     {
                                         iResRemain = preRemain;

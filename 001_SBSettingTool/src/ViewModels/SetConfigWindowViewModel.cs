@@ -34,8 +34,10 @@ namespace SB_Setting_Tool.ViewModels
         {
             deviceControlModel = value;
             setConfigWindow = viewValue;
-            // Any change of connection, including a disconnect, therefore ends this window.
+            // Any change of connection, including a disconnect, therefore ends this window. The
+            // handler is detached when the window closes, however it closes.
             deviceControlModel.PropertyChanged += new PropertyChangedEventHandler(NotifyHandler);
+            setConfigWindow.Closed += (sender, e) => deviceControlModel.PropertyChanged -= NotifyHandler;
         }
 
         private void NotifyHandler(object sender, PropertyChangedEventArgs e)

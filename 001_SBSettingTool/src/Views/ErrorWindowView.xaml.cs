@@ -127,6 +127,7 @@ namespace SB_Setting_Tool.Views
                             this.Width = 490;
                             errorText.Width = 380;
                             errorText.Margin = new Thickness(92, 13, 0, 0);
+                            confirmButton.Margin = new Thickness(192, 0, 0, 13);
                             errorText.Text = "必要ファイルを書き込めませんでした。以下の可能性が考えられます。" +
                                 "\n\n  ・パソコンの保存領域が不足している。" +
                                 "\n  ・ウイルス対策ソフト等により必要ファイルのダウンロード、" +

@@ -68,8 +68,9 @@ namespace SB_Setting_Tool.Views
                 CoreWebView2Environment environment = await CoreWebView2Environment.CreateAsync(null, DeviceControlModel.LocalRoot);
                 await browser.EnsureCoreWebView2Async(environment);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Logger.LoggerClass.LoggerPush("WebView2 initialization failed, " + e.ToString(), false, false);
             }
         }
 

@@ -25,13 +25,11 @@ namespace SB_Setting_Tool.Views
             dictionary = new ResourceDictionary();
             switch (deviceControlModel.ToolLanguage)
             {
-                // Both branches load the Japanese resource file, whichever language constant
-                // matches.
                 case (int)DeviceControlModel.Language.English:
                     // The title follows the send result: success when result is true, failure
                     // otherwise.
                     sendLogResultWindowView.Title = result ? "送信成功" : "送信失敗";
-                    dictionary.Source = new Uri("Resources/Lng_ja_SendLogResultResource.xaml", UriKind.Relative);
+                    dictionary.Source = new Uri("Resources/Lng_en_SendLogResultResource.xaml", UriKind.Relative);
                     break;
                 case (int)DeviceControlModel.Language.Japanese:
                 default:

@@ -41,9 +41,9 @@ namespace SB_Setting_Tool.Views
         private void Window_Closed(object sender, EventArgs e)
         {
             string contenType;
-            // Matching relies on ToString of the content returning the full type name, so renaming
-            // or moving either view class sends it to the default label.
-            switch (SetConfigWindowControl.Content.ToString())
+            // Matching relies on the full type name of the content, so renaming or moving either
+            // view class sends it to the default label.
+            switch (SetConfigWindowControl.Content.GetType().FullName)
             {
                 case "SB_Setting_Tool.Views.ResetConfirmView":
                     contenType = "Config Reset Confirmation";
