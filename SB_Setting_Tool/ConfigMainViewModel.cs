@@ -379,16 +379,16 @@ namespace SB_Setting_Tool
                 }
             }
         }
-        private bool _AVRCPEnability;
-        public bool AVRCPEnability
+        private bool _goldwingModeEnability;
+        public bool goldwingModeEnability
         {
-            get { return _AVRCPEnability; }
+            get { return _goldwingModeEnability; }
             set
             {
-                if (this._AVRCPEnability != value)
+                if (this._goldwingModeEnability != value)
                 {
-                    this._AVRCPEnability = value;
-                    NotifyPropertyChanged("AVRCPEnability");
+                    this._goldwingModeEnability = value;
+                    NotifyPropertyChanged("goldwingModeEnability");
                 }
             }
         }
@@ -887,7 +887,7 @@ namespace SB_Setting_Tool
         {
             // Each flag comes from the model's model-and-version check. The view binds to them to
             // enable or disable the matching control.
-            AVRCPEnability = deviceControlModel.IsGoldwingSettingEnabled();
+            goldwingModeEnability = deviceControlModel.IsGoldwingSettingEnabled();
             univAGEnability = deviceControlModel.IsUnivAGEnabled();
             TandemShareEnability = deviceControlModel.IsTandemShareSettingEnabled();
             beepVolEnability = deviceControlModel.IsBeepVolEnabled();
@@ -1062,14 +1062,14 @@ namespace SB_Setting_Tool
                 case "WriteConfigComplete":
                     // This opens the result dialog after a write finishes. The model's write
                     // result is passed so the dialog can show success or failure.
-                    var window = new SetConfigWindow(deviceControlModel, false, true, deviceControlModel.Result_WriteConfig)
+                    var writeResultWindow = new SetConfigWindow(deviceControlModel, false, true, deviceControlModel.Result_WriteConfig)
                         { Owner = System.Windows.Application.Current.MainWindow };
-                    window.ShowDialog();
+                    writeResultWindow.ShowDialog();
                     break;
                 case "ResetConfigComplete":
-                    var window2 = new SetConfigWindow(deviceControlModel, true, true, deviceControlModel.Result_ResetConfig)
+                    var resetResultWindow = new SetConfigWindow(deviceControlModel, true, true, deviceControlModel.Result_ResetConfig)
                         { Owner = System.Windows.Application.Current.MainWindow };
-                    window2.ShowDialog();
+                    resetResultWindow.ShowDialog();
                     break;
             }
         }

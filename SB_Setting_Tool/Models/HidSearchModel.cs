@@ -161,8 +161,8 @@ namespace SB_Setting_Tool.Models
 
                     // The GUID selects the HID device class. Only the three listed properties are
                     // fetched.
-                    using ManagementObjectSearcher res_list = new ManagementObjectSearcher(new SelectQuery("Win32_PnPEntity", "ClassGuid='{745a17a0-74d3-11d0-b6fe-00a0c90f57da}'", property_names));
-                    using ManagementObjectCollection hid_devices = res_list.Get();
+                    using ManagementObjectSearcher searcher = new ManagementObjectSearcher(new SelectQuery("Win32_PnPEntity", "ClassGuid='{745a17a0-74d3-11d0-b6fe-00a0c90f57da}'", property_names));
+                    using ManagementObjectCollection hid_devices = searcher.Get();
 
                     foreach (ManagementObject hid_dev in hid_devices)
                     {

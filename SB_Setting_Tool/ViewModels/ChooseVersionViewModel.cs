@@ -172,7 +172,7 @@ namespace SB_Setting_Tool.ViewModels
             switch (e.PropertyName)
             {
                 case "ConnectedModel":
-                    // A disconnect (model Undefined) while choosing resets to Standby, detaches
+                    // A disconnect (model NotConnected) while choosing resets to Standby, detaches
                     // and closes. Other model changes are ignored.
                     if (this.deviceControlModel.updatingPhase == DeviceControlModel.UpdatingPhase.ChooseVersion && this.deviceControlModel.connectedModel == DeviceControlModel.ConnectedModel.NotConnected)
                     {

@@ -210,7 +210,7 @@ namespace SB_Setting_Tool.ViewModels
                     switch(deviceControlModel.DfuNumber)
                     {
                         case 1:
-                            bool isSB6XR = deviceControlModel.GetIs2chip();
+                            bool is2chip = deviceControlModel.GetIs2chip();
                             //0％の時の処理
                             if (deviceControlModel.ProgressValue == 0)
                             {
@@ -221,7 +221,7 @@ namespace SB_Setting_Tool.ViewModels
                                 progressText = deviceControlModel.ProgressValue.ToString() + "%";
                                 preRemain = int.MaxValue - 1;
                                 VerifyMiliSecondA = deviceControlModel.Size_A * VerifyTimePerSizeRatio;
-                                VerifyMiliSecondB = isSB6XR ? deviceControlModel.Size_B * VerifyTimePerSizeRatio : 0;
+                                VerifyMiliSecondB = is2chip ? deviceControlModel.Size_B * VerifyTimePerSizeRatio : 0;
                                 Logger.LoggerClass.LoggerPush("Updating Progress:" + deviceControlModel.ProgressValue.ToString(), false, false);
                             }
                             //100%の処理
@@ -231,7 +231,7 @@ namespace SB_Setting_Tool.ViewModels
                                 // DfuSizeAperBRatio to become the pass-2 estimate. For example,
                                 // 60000 ms at 0.5 gives 30000 ms. The shown time, in seconds, is
                                 // clamped to the floor.
-                                if (isSB6XR)
+                                if (is2chip)
                                 {
                                     writeMiliSecond = estimateWriteMiliSecond;
                                     estimateWriteMiliSecond = (long)(estimateWriteMiliSecond * deviceControlModel.DfuSizeAperBRatio);
@@ -273,8 +273,8 @@ namespace SB_Setting_Tool.ViewModels
                                 // 12000 / 122669 ≈ 9.8, which gives 10. The value is capped below
                                 // 50 or 100, so those values appear only via the 100% branch and
                                 // completion.
-                                ushort usPer = (ushort)Math.Round((isSB6XR ? 50 : 100) * deviceControlModel.ElapsedMiliSecond / (estimateWriteMiliSecond + (isSB6XR ? VerifyMiliSecondB : VerifyMiliSecondA)));
-                                if (isSB6XR)
+                                ushort usPer = (ushort)Math.Round((is2chip ? 50 : 100) * deviceControlModel.ElapsedMiliSecond / (estimateWriteMiliSecond + (is2chip ? VerifyMiliSecondB : VerifyMiliSecondA)));
+                                if (is2chip)
                                 {
                                     if (usPer >= 50)
                                     {

@@ -18,23 +18,23 @@ namespace SB_Setting_Tool.ViewModels
 
         private DeviceControlModel _deviceControlModel;
         private TabControlView tabControlView;
-        private TabItem tabItem2;
-        private ContentControl tabControl1;
-        private ContentControl tabControl2;
+        private TabItem configTab;
+        private ContentControl connectControl;
+        private ContentControl configControl;
 
         [Unity.Dependency]
         public IRegionManager regionManager { get; set; }
 
         /// <summary>
-        /// The view must already expose dictionary, tabItem2, Control1 and Control2 when this runs.
+        /// The view must already expose dictionary, ConfigTab, ConnectControl and ConfigControl when this runs.
         /// </summary>
         public TabControlViewModel(DeviceControlModel modelValue, TabControlView viewValue)
         {
             deviceControlModel = modelValue;
             tabControlView = viewValue;
-            tabItem2 = viewValue.tabItem2;
-            tabControl1 = viewValue.Control1;
-            tabControl2 = viewValue.Control2;
+            configTab = viewValue.ConfigTab;
+            connectControl = viewValue.ConnectControl;
+            configControl = viewValue.ConfigControl;
 
             // The handler is never removed, so the model keeps this view model alive as long as
             // the model lives.

@@ -61,7 +61,7 @@ namespace SB_Setting_Tool.Views
         {
             this.dependency = value;
             this.deviceControlModel = value.deviceControlModel;
-            // Must name the tab that starts out drawn black (tab 1 in the XAML), because the first
+            // Must name the tab that starts out drawn black (the Connect tab in the XAML), because the first
             // SelectionChanged greys whichever tab this index names.
             this.selectedTabIndex = 0;
             InitializeComponent();
@@ -99,10 +99,10 @@ namespace SB_Setting_Tool.Views
 
             // The Connect tab gets the whole Dependency, while the other tabs get only the shared
             // DeviceControlModel.
-            this.Control1.Content = new ConnectMainView(this.dependency);
-            this.Control2.Content = new ConfigMainView(this.deviceControlModel);
-            this.Control3.Content = new ReleaseNoteView(this.deviceControlModel);
-            this.Control4.Content = new HelpView(this.deviceControlModel);
+            this.ConnectControl.Content = new ConnectMainView(this.dependency);
+            this.ConfigControl.Content = new ConfigMainView(this.deviceControlModel);
+            this.ReleaseNoteControl.Content = new ReleaseNoteView(this.deviceControlModel);
+            this.HelpControl.Content = new HelpView(this.deviceControlModel);
         }
 
         // ユーザーコントロールが選択されたら呼ばれるイベント
