@@ -51,12 +51,12 @@ namespace SB_Setting_Tool.ViewModels
 
                 switch (deviceControlModel.ToolLanguage)
                 {
-                    // ToolLanguage 0 selects Japanese; 2 and every other value fall back to
-                    // English.
-                    case 0:
+                    // Japanese selects the Japanese dictionary; English and every other value fall
+                    // back to English.
+                    case (int)DeviceControlModel.Language.Japanese:
                         tabControlView.dictionary.Source = new Uri("Resources/Lng_ja_TabResource.xaml", UriKind.Relative);
                         break;
-                    case 2:
+                    case (int)DeviceControlModel.Language.English:
                         tabControlView.dictionary.Source = new Uri("Resources/Lng_en_TabResource.xaml", UriKind.Relative);
                         break;
 

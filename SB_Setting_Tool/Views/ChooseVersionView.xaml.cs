@@ -29,19 +29,18 @@ namespace SB_Setting_Tool.Views
             // The view model receives this control as well as the hosting window.
             this.DataContext = new ChooseVersionViewModel(deviceControlModel, confirmationWindowView, this);
             dictionary = new System.Windows.ResourceDictionary();
-            // 0 selects Japanese and 2 selects English; any other value, 1 included, falls back to
-            // English.
+            // Any language other than Japanese and English falls back to English.
             switch (deviceControlModel.ToolLanguage)
             {
                 // 日本語
-                case 0:
+                case (int)DeviceControlModel.Language.Japanese:
                     dictionary.Source = new Uri("Resources/Lng_ja_ChooseVersionResource.xaml", UriKind.Relative);
                     // The title goes on the hosting confirmation window, not on this control.
                     this.confirmationWindowView.Title = "バージョン選択";
                     break;
 
                 // 英語
-                case 2:
+                case (int)DeviceControlModel.Language.English:
                     dictionary.Source = new Uri("Resources/Lng_en_ChooseVersionResource.xaml", UriKind.Relative);
                     this.confirmationWindowView.Title = "Update Version Select";
                     break;

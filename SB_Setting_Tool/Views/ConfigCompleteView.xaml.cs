@@ -23,7 +23,7 @@ namespace SB_Setting_Tool.Views
             InitializeComponent();
             window = windowvalue;
             // 日本語
-            if (value.ToolLanguage == 0)
+            if (value.ToolLanguage == (int)DeviceControlModel.Language.Japanese)
             {
                 // 初期化
                 if (IsPushedResetButton == true)

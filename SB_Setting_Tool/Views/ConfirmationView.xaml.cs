@@ -24,19 +24,18 @@ namespace SB_Setting_Tool.Views
             this.confirmationWindowView = confirmationWindowView;
             InitializeComponent();
             dictionary = new System.Windows.ResourceDictionary();
-            // 0 selects Japanese and 2 selects English; any other value, 1 included, falls back to
-            // English.
+            // Any language other than Japanese and English falls back to English.
             switch (deviceControlModel.ToolLanguage)
             {
                 // 日本語
-                case 0:
+                case (int)DeviceControlModel.Language.Japanese:
                     dictionary.Source = new Uri("Resources/Lng_ja_ConfirmationResource.xaml", UriKind.Relative);
                     // The title goes on the hosting confirmation window, not on this control.
                     this.confirmationWindowView.Title = "アップデート確認";
                     break;
 
                 // 英語
-                case 2:
+                case (int)DeviceControlModel.Language.English:
                     dictionary.Source = new Uri("Resources/Lng_en_ConfirmationResource.xaml", UriKind.Relative);
                     this.confirmationWindowView.Title = "Update Confirmation";
                     break;

@@ -22,12 +22,12 @@ namespace SB_Setting_Tool.Views
             InitializeComponent();
             dictionary = new ResourceDictionary();
 
-            // ToolLanguage 0 loads Japanese. Value 2 and any other value fall back to English.
+            // Japanese loads Japanese. English and any other value fall back to English.
             switch (value.deviceControlModel.ToolLanguage) {
-                case 0:
+                case (int)DeviceControlModel.Language.Japanese:
                     dictionary.Source = new Uri("Resources/Lng_ja_ConnectMainResource.xaml", UriKind.Relative);
                     break;
-                case 2:
+                case (int)DeviceControlModel.Language.English:
                 default:
                     dictionary.Source = new Uri("Resources/Lng_en_ConnectMainResource.xaml", UriKind.Relative);
                     break;

@@ -15,7 +15,7 @@ namespace SB_Setting_Tool.Views
         int err_code;
 
         /// <summary>
-        /// displayLng uses the same codes as ToolLanguage: 0 and 2 set the title, button and text.
+        /// displayLng uses the same codes as ToolLanguage: Japanese and English set the title, button and text.
         /// Any other value leaves the XAML defaults. An error code without a case also keeps the
         /// default text and size.
         /// </summary>
@@ -29,7 +29,7 @@ namespace SB_Setting_Tool.Views
             InitializeComponent();
             switch (displayLng)
             {
-                case 0:
+                case (int)DeviceControlModel.Language.Japanese:
                     this.Title = "エラー";
                     confirmButton.Content = "OK";
                     switch (errorCode)
@@ -98,7 +98,7 @@ namespace SB_Setting_Tool.Views
                             break;
                     }
                     break;
-                case 2:
+                case (int)DeviceControlModel.Language.English:
                     this.Title = "Error";
                     confirmButton.Content = "OK";
                     switch (errorCode)

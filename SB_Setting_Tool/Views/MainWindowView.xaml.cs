@@ -32,7 +32,7 @@ namespace SB_Setting_Tool.Views
 			dictionary = new();
 
 			//日本語
-			if (dependency.deviceControlModel.ToolLanguage == 0)
+			if (dependency.deviceControlModel.ToolLanguage == (int)DeviceControlModel.Language.Japanese)
 			{
 				UtilityVersionText.Text = "ビーコム・ユー";
 				dictionary.Source = new Uri("Resources/Lng_ja_WindowResource.xaml", UriKind.Relative);

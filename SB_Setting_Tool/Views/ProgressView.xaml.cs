@@ -33,7 +33,7 @@ namespace SB_Setting_Tool.Views
 
 			this.dictionary = new();
 
-			if(deviceControlModel.ToolLanguage == 0)
+			if(deviceControlModel.ToolLanguage == (int)DeviceControlModel.Language.Japanese)
 			{
 				this.dictionary.Source = new Uri("Resources/Lng_ja_ProgressResource.xaml", UriKind.Relative);
 				// The title is set on the window that hosts this view, which is passed in rather

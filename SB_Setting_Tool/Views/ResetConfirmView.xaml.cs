@@ -24,17 +24,17 @@ namespace SB_Setting_Tool.Views
             DataContext = viewModel;
             dictionary = new ResourceDictionary();
 
-            // Only 0 picks the Japanese resource file; any other language value, 2 included, falls
-            // to the English file.
+            // Only Japanese picks the Japanese resource file; any other language value, English
+            // included, falls to the English file.
             switch (value.ToolLanguage)
             {
-                case 0:
+                case (int)DeviceControlModel.Language.Japanese:
                     // The window title is the same literal in both branches, so it does not follow
                     // the language choice.
                     window.Title = "初期化";
                     dictionary.Source = new Uri("Resources/Lng_ja_ResetConfirmResource.xaml", UriKind.Relative);
                     break;
-                case 2:
+                case (int)DeviceControlModel.Language.English:
                 default:
                     window.Title = "初期化";
                     dictionary.Source = new Uri("Resources/Lng_en_ResetConfirmResource.xaml", UriKind.Relative);

@@ -22,16 +22,16 @@ namespace SB_Setting_Tool.Views
 
             // テキスト読込
             dictionary = new ResourceDictionary();
-            // Only 0 selects Japanese text; 2 and every unknown value fall back to English.
+            // Only Japanese selects Japanese text; English and every unknown value fall back to English.
             switch (deviceControlModel.ToolLanguage)
             {
-                case 0:
+                case (int)DeviceControlModel.Language.Japanese:
                     // The title literal does not change with the language, unlike the merged
                     // dictionary.
                     sendLogWindowView.Title = "ログ送信選択";
                     dictionary.Source = new Uri("Resources/Lng_ja_SendLogConfirmationResource.xaml", UriKind.Relative);
                     break;
-                case 2:
+                case (int)DeviceControlModel.Language.English:
                 default:
                     sendLogWindowView.Title = "ログ送信選択";
                     dictionary.Source = new Uri("Resources/Lng_en_SendLogConfirmationResource.xaml", UriKind.Relative);
