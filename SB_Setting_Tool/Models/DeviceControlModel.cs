@@ -639,7 +639,6 @@ namespace SB_Setting_Tool.Models
         #endregion
 
         #region B+COM SB6X
-        #pragma warning disable DF0000
         private partial class SB6X : BCOM
         {
             private bool HasDfu = false;

@@ -464,7 +464,7 @@ namespace SB_Setting_Tool.Models
             var result = ZipExtractError.ErrorNone;
 
             var is_exist_src = File.Exists(path_src);
-            var is_exist_dest_folder = ConfirmDirectory(path_dest_folder) == DirectoryError.ErrorNone ? true : false;
+            var is_exist_dest_folder = ConfirmDirectory(path_dest_folder) == DirectoryError.ErrorNone;
             if (!is_exist_src || !is_exist_dest_folder)
             {
                 Logger.LoggerClass.LoggerPush("ZipExtract NotFoundError : " + (is_exist_src ? 1 : 0).ToString() + ", " + (is_exist_dest_folder ? 1 : 0).ToString(), false, false);

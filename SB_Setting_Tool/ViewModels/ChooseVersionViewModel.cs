@@ -152,12 +152,12 @@ namespace SB_Setting_Tool.ViewModels
                 // SortVersionArray's order.
                 foreach (string avVersion in avVersions)
                 {
-                    this.chooseVersionView.combo.Items.Add(avVersion.ToString());
+                    this.chooseVersionView.combo.Items.Add(avVersion);
                 }
                 deviceControlModel.SortVersionArray(ref testVersions);
                 foreach (string testVersion in testVersions)
                 {
-                    this.chooseVersionView.combo.Items.Add(testVersion.ToString());
+                    this.chooseVersionView.combo.Items.Add(testVersion);
                 }
                 // Selects the last release entry; e.g. 3 releases and 2 test builds select index
                 // 2. With no release versions this is -1, which leaves nothing selected.

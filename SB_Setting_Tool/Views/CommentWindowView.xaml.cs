@@ -215,8 +215,7 @@ namespace SB_Setting_Tool.Views
             }
 
             // The view model is created after the texts are set and receives this window.
-            CommentWindowViewModel vm = new CommentWindowViewModel(value, this);
-            DataContext = vm;
+            DataContext = new CommentWindowViewModel(value, this);
         }
 
         // マウスで移動(どこでも)

@@ -26,8 +26,7 @@ namespace SB_Setting_Tool.Views
 
             // The view model is built from the same DeviceControlModel that is passed to the child
             // page, so both work on one shared instance.
-            ConfirmationWindowViewModel viewModel = new ConfirmationWindowViewModel(deviceControlModel);
-            DataContext = viewModel;
+            DataContext = new ConfirmationWindowViewModel(deviceControlModel);
 
             if (PushedIsNewest){
                 ConfirmationWindowControl.Content = new ConfirmationView(deviceControlModel, this);

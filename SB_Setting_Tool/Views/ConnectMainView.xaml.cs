@@ -34,8 +34,7 @@ namespace SB_Setting_Tool.Views
             }
             Resources.MergedDictionaries.Add(dictionary);
 
-            ConnectMainViewModel viewModel = new ConnectMainViewModel(value.deviceControlModel,this);
-            DataContext = viewModel;
+            DataContext = new ConnectMainViewModel(value.deviceControlModel,this);
 
             // The items are added in a fixed order, so index 0 is "日本語" and index 1 is "英語". Code
             // that reads the selected index depends on this order.

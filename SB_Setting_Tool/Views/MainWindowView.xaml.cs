@@ -25,8 +25,7 @@ namespace SB_Setting_Tool.Views
 
 			InitializeComponent();
 
-			MainWindowViewModel viewModel = new(dependency.deviceControlModel, this);
-			this.DataContext = viewModel;
+			this.DataContext = new MainWindowViewModel(dependency.deviceControlModel, this);
 			MainWindowControl.Content = new TabControlView(dependency);
 
 			dictionary = new();

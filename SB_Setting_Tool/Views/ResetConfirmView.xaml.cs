@@ -19,9 +19,7 @@ namespace SB_Setting_Tool.Views
             
             InitializeComponent();
             
-            var viewModel = new ResetConfirmViewModel(value, window);
-            
-            DataContext = viewModel;
+            DataContext = new ResetConfirmViewModel(value, window);
             dictionary = new ResourceDictionary();
 
             // Only Japanese picks the Japanese resource file; any other language value, English

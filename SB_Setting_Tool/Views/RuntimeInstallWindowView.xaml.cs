@@ -20,8 +20,7 @@ namespace SB_Setting_Tool.Views
         {
             InitializeComponent();
             deviceControlModel = value;
-            RuntimeInstallWindowViewModel viewModel = new RuntimeInstallWindowViewModel(value, this);
-            DataContext = viewModel;
+            DataContext = new RuntimeInstallWindowViewModel(value, this);
         }
 
         // ウィンドウを閉じる
@@ -40,9 +39,7 @@ namespace SB_Setting_Tool.Views
         {
             this.Dispatcher.Invoke(() =>
             {
-                // langCode is read but not used; the texts below are fixed and ignore the language
-                // setting.
-                var langCode = deviceControlModel.ToolLanguage;
+                // The texts below are fixed and ignore the language setting.
                 // Height grows 20 per runtime entry over a base of 130, for example 3 runtimes
                 // gives 190.
                 this.Height = 130 + 20 * deviceControlModel.runtimeList.Count;

@@ -41,8 +41,7 @@ namespace SB_Setting_Tool.Views
             // is constructed can already resolve.
             this.Resources.MergedDictionaries.Add(dictionary);
 
-            var viewModel = new SendLogConfirmationViewModel(deviceControlModel, sendLogWindowView);
-            DataContext = viewModel;
+            DataContext = new SendLogConfirmationViewModel(deviceControlModel, sendLogWindowView);
         }
     }
 }

@@ -21,8 +21,7 @@ namespace SB_Setting_Tool.Views
 
             // The window view model takes no arguments; the device model reaches only the inner
             // view.
-            var viewModel = new SendLogConfirmationWindowViewModel();
-            DataContext = viewModel;
+            DataContext = new SendLogConfirmationWindowViewModel();
 
             // The inner view sets this window's Title and loads its texts, so it receives this
             // window after InitializeComponent.

@@ -40,8 +40,7 @@ namespace SB_Setting_Tool.Views
             this.Resources.MergedDictionaries.Add(dictionary);
 
             // The result flag is handed on so the view model shows the same outcome as the title.
-            var viewModel = new SendLogResultViewModel(deviceControlModel, sendLogResultWindowView, result);
-            DataContext = viewModel;
+            DataContext = new SendLogResultViewModel(deviceControlModel, sendLogResultWindowView, result);
         }
     }
 }

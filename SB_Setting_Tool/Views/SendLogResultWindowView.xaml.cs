@@ -20,8 +20,7 @@ namespace SB_Setting_Tool.Views
 
             // The window view model takes no arguments; the device model and result go only to the
             // inner view.
-            var viewModel = new SendLogResultWindowViewModel();
-            DataContext = viewModel;
+            DataContext = new SendLogResultWindowViewModel();
 
             // The inner view sets this window's Title, so it is built after InitializeComponent
             // and receives this window.

@@ -15,9 +15,7 @@ namespace SB_Setting_Tool.Views
         {
             InitializeComponent();
 
-            var viewModel = new SetConfigWindowViewModel(value, this);
-            
-            DataContext = viewModel;
+            DataContext = new SetConfigWindowViewModel(value, this);
 
             // The reset confirmation shows only for a reset press that is not yet a result; every
             // other combination shows the completion view with the success flag.
