@@ -23,7 +23,7 @@ namespace Logger
         private static uint GetNextIndex(uint present)
         {
             // Wraps the index into 0..Buf_Len-1; with 256 slots, 255 advances to 0.
-            return (++present % LoggerClass.Buf_Len);
+            return (++present % Buf_Len);
         }
 
         public static async System.Threading.Tasks.Task LoggerPush(string log, bool for_debug = false, bool save_error = false)
@@ -43,30 +43,30 @@ namespace Logger
 
             // sem_push lets only one caller at a time check for room, fill a slot and advance
             // buf_next.
-            await LoggerClass.sem_push.WaitAsync().ConfigureAwait(false);
+            await sem_push.WaitAsync().ConfigureAwait(false);
             // One slot always stays empty so that full and empty differ: when advancing buf_next
             // would reach buf_first the queue holds 255 lines and this message is dropped, not
             // overwritten.
-            if(LoggerClass.buf_first == LoggerClass.GetNextIndex(LoggerClass.buf_next))
+            if(buf_first == GetNextIndex(buf_next))
             {
-                LoggerClass.sem_push.Release();
+                sem_push.Release();
                 return;
             }
-            LoggerClass.Buf[LoggerClass.buf_next].str = ((int)span.TotalHours).ToString("00") + span.ToString(@"\:mm\:ss\.fff") + " " + log;
-            LoggerClass.Buf[LoggerClass.buf_next].err = save_error;
-            LoggerClass.buf_next = LoggerClass.GetNextIndex(LoggerClass.buf_next);
-            LoggerClass.sem_push.Release();
+            Buf[buf_next].str = ((int)span.TotalHours).ToString("00") + span.ToString(@"\:mm\:ss\.fff") + " " + log;
+            Buf[buf_next].err = save_error;
+            buf_next = GetNextIndex(buf_next);
+            sem_push.Release();
             // Each push tries to start draining; if a drain loop already holds sem_drain, no second
             // one is started here.
             InitiateWrite(save_error);
         }
 
-        private static LoggerClass.LogBuffer LoggerPop()
+        private static LogBuffer LoggerPop()
         {
             // Reads the oldest slot; callers check buf_first != buf_next first, so an empty queue
             // is never popped here.
-            LoggerClass.LogBuffer temp = LoggerClass.Buf[LoggerClass.buf_first];
-            LoggerClass.buf_first = LoggerClass.GetNextIndex(LoggerClass.buf_first);
+            LogBuffer temp = Buf[buf_first];
+            buf_first = GetNextIndex(buf_first);
             return temp;
         }
 
@@ -74,7 +74,7 @@ namespace Logger
         {
             // sem_drain is taken here and held by the one drain loop until it ends; the drain task
             // is started without being awaited.
-            if(LoggerClass.sem_drain.Wait(0))
+            if(sem_drain.Wait(0))
             {
                 WriteLogAsync(save_error);
             }
@@ -86,7 +86,7 @@ namespace Logger
             // runs are written by it too.
             try
             {
-                while(LoggerClass.buf_first != LoggerClass.buf_next)
+                while(buf_first != buf_next)
                 {
                     // The file choice, and any rotation, is worked out again for every line.
                     await WritingAsync(LoggerPop(), GetLogPath());
@@ -94,19 +94,19 @@ namespace Logger
             }
             finally
             {
-                LoggerClass.sem_drain.Release();
+                sem_drain.Release();
             }
             // A line pushed after the last check above found sem_drain still held, so it is
             // drained here.
-            if(LoggerClass.buf_first != LoggerClass.buf_next)
+            if(buf_first != buf_next)
             {
                 InitiateWrite(save_error);
             }
         }
 
-        private static async System.Threading.Tasks.Task WritingAsync(LoggerClass.LogBuffer buffer, LoggerClass.FilePath filePath)
+        private static async System.Threading.Tasks.Task WritingAsync(LogBuffer buffer, FilePath filePath)
         {
-            await LoggerClass.sem_write.WaitAsync().ConfigureAwait(false);
+            await sem_write.WaitAsync().ConfigureAwait(false);
             // If no usable file was chosen the line is dropped, since it has already been popped.
             if(filePath.newFilePath.Length > 0 && System.IO.File.Exists(filePath.newFilePath))
             {
@@ -188,7 +188,7 @@ namespace Logger
         private static System.Threading.SemaphoreSlim sem_write = new System.Threading.SemaphoreSlim(1, 1);
         private static System.Threading.SemaphoreSlim sem_drain = new System.Threading.SemaphoreSlim(1, 1);
 
-        public static LoggerClass.LogBuffer[] Buf = new LoggerClass.LogBuffer[LoggerClass.Buf_Len];
+        public static LogBuffer[] Buf = new LogBuffer[Buf_Len];
 
         private static uint buf_first = 0;
         private static uint buf_next = 0;
@@ -200,9 +200,9 @@ namespace Logger
         /// order a, b, c, a; normally at most two exist, and the one after the missing one is the
         /// newest.
         /// </summary>
-        private static LoggerClass.FilePath GetLogPath()
+        private static FilePath GetLogPath()
         {
-            LoggerClass.FilePath filePath;
+            FilePath filePath;
             filePath.newFilePath = "";
             filePath.oldFilePath = "";
             string storeFilepatn = "";
