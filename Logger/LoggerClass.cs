@@ -196,7 +196,7 @@ namespace Logger
         private static bool debug_enability = false;
         /// <summary>
         /// Picks the file to append to (newFilePath), the previous file (oldFilePath) and the next
-        /// file to rotate into (storeFilepatn). The files log_a, log_b and log_c rotate in the
+        /// file to rotate into (storeFilePath). The files log_a, log_b and log_c rotate in the
         /// order a, b, c, a; normally at most two exist, and the one after the missing one is the
         /// newest.
         /// </summary>
@@ -205,7 +205,7 @@ namespace Logger
             FilePath filePath;
             filePath.newFilePath = "";
             filePath.oldFilePath = "";
-            string storeFilepatn = "";
+            string storeFilePath = "";
             int fileCount = 0;
             int flagFile_Log     = (File.Exists(LogDirectoryPath + "log.txt")   ? 1:0);
             int flagFile_Log_A   = (File.Exists(LogDirectoryPath + "log_a.txt") ? 1:0);
@@ -243,64 +243,64 @@ namespace Logger
                         if(flagFile_Log_A == 1)
                         {
                             filePath.newFilePath = LogDirectoryPath + "log_a.txt";
-                            storeFilepatn = LogDirectoryPath + "log_b.txt";
+                            storeFilePath = LogDirectoryPath + "log_b.txt";
                         }
                         else if(flagFile_Log_B == 1)
                         {
                             filePath.newFilePath = LogDirectoryPath + "log_b.txt";
-                            storeFilepatn = LogDirectoryPath + "log_c.txt";
+                            storeFilePath = LogDirectoryPath + "log_c.txt";
                         }
                         else if(flagFile_Log_C == 1)
                         {
                             filePath.newFilePath = LogDirectoryPath + "log_c.txt";
-                            storeFilepatn = LogDirectoryPath + "log_a.txt";
+                            storeFilePath = LogDirectoryPath + "log_a.txt";
                         }
                     }
                     else if(flagFile_Log_A == 0)
                     {
                         filePath.oldFilePath = LogDirectoryPath + "log_b.txt";
                         filePath.newFilePath = LogDirectoryPath + "log_c.txt";
-                        storeFilepatn = LogDirectoryPath + "log_a.txt";
+                        storeFilePath = LogDirectoryPath + "log_a.txt";
                     }
                     else if(flagFile_Log_B == 0)
                     {
                         filePath.oldFilePath = LogDirectoryPath + "log_c.txt";
                         filePath.newFilePath = LogDirectoryPath + "log_a.txt";
-                        storeFilepatn = LogDirectoryPath + "log_b.txt";
+                        storeFilePath = LogDirectoryPath + "log_b.txt";
                     }
                     else if(flagFile_Log_C == 0)
                     {
                         filePath.oldFilePath = LogDirectoryPath + "log_a.txt";
                         filePath.newFilePath = LogDirectoryPath + "log_b.txt";
-                        storeFilepatn = LogDirectoryPath + "log_c.txt";
+                        storeFilePath = LogDirectoryPath + "log_c.txt";
                     }
                     break;
                 case 1:
                     if(flagFile_Log == 1)
                     {
                         filePath.newFilePath = LogDirectoryPath + "log.txt";
-                        storeFilepatn = LogDirectoryPath + "log_a.txt";
+                        storeFilePath = LogDirectoryPath + "log_a.txt";
                     }
                     else if(flagFile_Log_A == 1)
                     {
                         filePath.newFilePath = LogDirectoryPath + "log_a.txt";
-                        storeFilepatn = LogDirectoryPath + "log_b.txt";
+                        storeFilePath = LogDirectoryPath + "log_b.txt";
                     }
                     else if(flagFile_Log_B == 1)
                     {
                         filePath.newFilePath = LogDirectoryPath + "log_b.txt";
-                        storeFilepatn = LogDirectoryPath + "log_c.txt";
+                        storeFilePath = LogDirectoryPath + "log_c.txt";
                     }
                     else if(flagFile_Log_C == 1)
                     {
                         filePath.newFilePath = LogDirectoryPath + "log_c.txt";
-                        storeFilepatn = LogDirectoryPath + "log_a.txt";
+                        storeFilePath = LogDirectoryPath + "log_a.txt";
                     }
                     break;
                 // With no files yet, log_a is created empty and log_b becomes the next file.
                 case 0:
                     filePath.newFilePath = LogDirectoryPath + "log_a.txt";
-                    storeFilepatn = LogDirectoryPath + "log_b.txt";
+                    storeFilePath = LogDirectoryPath + "log_b.txt";
                     try
                     {
                         File.Create(filePath.newFilePath).Close();
@@ -337,7 +337,7 @@ namespace Logger
                         return filePath;
                     }
                     filePath.oldFilePath = filePath.newFilePath;
-                    filePath.newFilePath = storeFilepatn;
+                    filePath.newFilePath = storeFilePath;
                     try
                     {
                         File.Create(filePath.newFilePath).Close();

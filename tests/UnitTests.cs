@@ -58,7 +58,7 @@ namespace SB_Setting_Tool.Tests
             var dcm = TestUnit.Connected("SB6X", raised);
             TestUnit.Search("SB6X", 2);
             dcm.JudgeSearchResult();
-            dcm.MultiConnctionErrorConfirmed = true;
+            dcm.MultiConnectionErrorConfirmed = true;
             dcm.JudgeSearchResult();
 
             Assert.Single(raised.FindAll(n => n == nameof(DeviceControlModel.MultiConnectionError)));

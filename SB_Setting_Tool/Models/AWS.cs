@@ -117,13 +117,13 @@ namespace SB_Setting_Tool.Models
         }
 
         #endregion // directory & files list acquisition
-        #region last modefied acquisition
+        #region last modified acquisition
 
         /// <summary>
         /// Returns null on null input or any failure; the exception is logged only, so callers
         /// cannot tell a missing file from a network error.
         /// </summary>
-        public static async Task<DateTime?> GetLastModefied(string file)
+        public static async Task<DateTime?> GetLastModified(string file)
         {
             if (file == null) return null;
             DateTime? ret = null;
@@ -160,8 +160,8 @@ namespace SB_Setting_Tool.Models
             return ret;
         }
 
-        #endregion // last modefied acquisition
-        #region files dounload or upload Async
+        #endregion // last modified acquisition
+        #region files download or upload Async
 
         /// <summary>
         /// Download the file with the specified name to the specified location 
@@ -200,6 +200,6 @@ namespace SB_Setting_Tool.Models
             }
         }
 
-        #endregion // files dounload or upload Async
+        #endregion // files download or upload Async
     }
 }

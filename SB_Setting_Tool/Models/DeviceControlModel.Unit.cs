@@ -68,7 +68,7 @@ namespace SB_Setting_Tool.Models
 
         private bool multiConnectionRaised;
         public bool MultiConnectionError => multiConnectionRaised;
-        public bool MultiConnctionErrorConfirmed { get; set; } = true;
+        public bool MultiConnectionErrorConfirmed { get; set; } = true;
 
         private string ConnectedDeviceInstance_HID_A = "";
         private string ConnectedDeviceInstance_HID_B = "";
@@ -156,7 +156,7 @@ namespace SB_Setting_Tool.Models
             while (true)
             {
                 bool quiet = updatingPhase == UpdatingPhase.DfuTransition || updatingPhase == UpdatingPhase.DriverCheck || updatingPhase == UpdatingPhase.Updating;
-                if (!IsUpgrading && !quiet && MultiConnctionErrorConfirmed)
+                if (!IsUpgrading && !quiet && MultiConnectionErrorConfirmed)
                 {
                     IsSearching = true;
                     try
@@ -220,7 +220,7 @@ namespace SB_Setting_Tool.Models
                 if (total > 1 && !multiConnectionRaised)
                 {
                     multiConnectionRaised = true;
-                    MultiConnctionErrorConfirmed = false;
+                    MultiConnectionErrorConfirmed = false;
                     NotifyPropertyChanged(nameof(MultiConnectionError));
                 }
                 if (total != 1 && connectedModel != ConnectedModel.NotConnected)

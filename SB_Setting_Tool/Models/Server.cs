@@ -99,18 +99,18 @@ namespace SB_Setting_Tool.Models
         }
 
         #endregion // directory & files list acquisition
-        #region last modefied acquisition
+        #region last modified acquisition
 
         public static async Task<DateTime?> GetLastModified(string file)
         {
             // Null becomes an empty key, so the lookup still runs and fails into the null result
             // instead of returning early.
             file = file ?? "";
-            return await AWS.GetLastModefied(file);
+            return await AWS.GetLastModified(file);
         }
 
-        #endregion // last modefied acquisition
-        #region files dounload Async
+        #endregion // last modified acquisition
+        #region files download Async
 
         public static async Task<ErrorCode> DownloadFile(string file, string path)
         {
@@ -124,7 +124,7 @@ namespace SB_Setting_Tool.Models
             return await AWS.UploadFile(path, file ?? "");
         }
 
-        #endregion // files dounload Async
+        #endregion // files download Async
         #region Disconnect
 
         public static async Task Disconnect()

@@ -423,7 +423,7 @@ namespace SB_Setting_Tool.ViewModels
                     ErrorWindowView.PresentErrorMessage(mainWindowView, UtilityErrorCode.MultiConnectionError, deviceControlModel.ToolLanguage, "");
                     // Set after PresentErrorMessage returns, so the confirmation is recorded once
                     // the error message has been shown.
-                    deviceControlModel.MultiConnctionErrorConfirmed = true;
+                    deviceControlModel.MultiConnectionErrorConfirmed = true;
                     break;
 
                 case nameof(DeviceControlModel.OnDownloading):

@@ -301,9 +301,9 @@ namespace SB_Setting_Tool.ViewModels
                                 }
                                 // Under a minute shows seconds only; otherwise minutes and
                                 // seconds. For example, 172 gives 2分52秒.
-                                string sEstimata = "(残り" + (iResRemain / 60 <= 0 ? iResRemain.ToString() + "秒" : (iResRemain / 60).ToString() + "分" + (iResRemain % 60).ToString() + "秒") + ")";
+                                string sEstimate = "(残り" + (iResRemain / 60 <= 0 ? iResRemain.ToString() + "秒" : (iResRemain / 60).ToString() + "分" + (iResRemain % 60).ToString() + "秒") + ")";
                                 progressBarValue = usPer;
-                                progressText = usPer.ToString() + "%完了" + sEstimata;
+                                progressText = usPer.ToString() + "%完了" + sEstimate;
                                 Logger.LoggerClass.LoggerPush("Updating Progress:" + usPer.ToString() + "(" + deviceControlModel.ProgressValue.ToString() + ")", false, false);
                             }
                             break;
@@ -347,9 +347,9 @@ namespace SB_Setting_Tool.ViewModels
                                 {
                                     iResRemain = preRemain = iRes;
                                 }
-                                string sEstimata = "(残り" + (iResRemain / 60 <= 0 ? iResRemain.ToString() + "秒" : (iResRemain / 60).ToString() + "分" + (iResRemain % 60).ToString() + "秒") + ")";
+                                string sEstimate = "(残り" + (iResRemain / 60 <= 0 ? iResRemain.ToString() + "秒" : (iResRemain / 60).ToString() + "分" + (iResRemain % 60).ToString() + "秒") + ")";
                                 progressBarValue = usPer;
-                                progressText = usPer.ToString() + "%完了" + sEstimata;
+                                progressText = usPer.ToString() + "%完了" + sEstimate;
                                 Logger.LoggerClass.LoggerPush("Updating Progress:" + usPer.ToString() + "(" + deviceControlModel.ProgressValue.ToString() + ")", false, false);
 
                             }

@@ -38,25 +38,25 @@ namespace SB_Setting_Tool.Views
 
         private void Window_Closed(object sender, EventArgs e)
         {
-            string contenType;
+            string contentType;
             // Matching relies on the full type name of the content, so renaming or moving either
             // view class sends it to the default label.
             switch (SetConfigWindowControl.Content.GetType().FullName)
             {
                 case "SB_Setting_Tool.Views.ResetConfirmView":
-                    contenType = "Config Reset Confirmation";
+                    contentType = "Config Reset Confirmation";
                     break;
                 case "SB_Setting_Tool.Views.ConfigCompleteView":
-                    contenType = "Config Complete";
+                    contentType = "Config Complete";
                     break;
                 // The default covers any other content type, giving a generic label in the log
                 // line.
                 default:
-                    contenType = "Config";
+                    contentType = "Config";
                     break;
             }
 
-            LoggerClass.LoggerPush(contenType + " Window Closed", false, false);
+            LoggerClass.LoggerPush(contentType + " Window Closed", false, false);
         }
     }
 }
